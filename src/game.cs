@@ -34,6 +34,8 @@ public class game: MonoBehaviour {
         //读取章节并选择背景和背景音乐读取剧情
         _chaper();
         DescDataInit();
+        // Unlocks go on after those saved before, in any chapter.
+        role_num = PlayerPrefs.GetInt("解锁", 0);
         // Children such as "head", "change_button" and "p_storage" are looked up from this root
         // object.
         game_ui = transform.root.gameObject;
@@ -399,13 +401,14 @@ public class game: MonoBehaviour {
                 _value = PlayerPrefs.GetInt("对话ID" + i.ToString(), 101);
                 dialog(_value);
             }
-            // This uses 跳转对话A of the last saved line. A normal jump resumes at that next row; a
-            // choice or an end resumes on the saved line itself.
-            button_i(int.Parse(GetDataByIdAndName(_value, "跳转对话A")));
+            // As in produce, the replayed clues pick 跳转对话A or B of the last saved line. A normal
+            // jump resumes at that next row; a choice or an end resumes on the saved line itself.
+            string jump = a.Contains(int.Parse(GetDataByIdAndName(_value, "条件满足"))) ? "跳转对话A" : "跳转对话B";
+            button_i(int.Parse(GetDataByIdAndName(_value, jump)));
             switch (button)
             {
                 case 0:
-                    start_ID = int.Parse(GetDataByIdAndName(_value, "跳转对话A"));
+                    start_ID = int.Parse(GetDataByIdAndName(_value, jump));
                     break;
                 case 1:
                 case 2:
@@ -558,9 +561,9 @@ public class game: MonoBehaviour {
         //替换背景
 
 
-        GameObject.Find("bg").transform.GetComponent<SpriteRenderer>().sprite = Resources.Load("Ui/back/" + GetDataByIdAndName(start_ID, "背景"), typeof(Sprite)) as Sprite;
-             // The sprite is read from start_ID's row when the fade-out ends, not from the row
-             // that started the fade.
+        GameObject.Find("bg").transform.GetComponent<SpriteRenderer>().sprite = Resources.Load("Ui/back/" + ground, typeof(Sprite)) as Sprite;
+             // The sprite is the background of the row that started the fade, which produce keeps
+             // in ground.
              float num2;
              for (num2 = 0.1f; num2 <= 1f; num2 += 0.02f)
              {
