@@ -23,7 +23,7 @@ public class Runner
     public bool Run(string line)
     {
         string[] words = line.Trim().Split(' ', 2);
-        string arg = words.Length > 1 ? words[1].Trim() : null;
+        string arg = words.Length > 1 ? words[1].Trim() : "";
         try
         {
             switch (words[0])
@@ -40,7 +40,7 @@ public class Runner
                 default: Console.WriteLine("unknown command: " + line); break;
             }
         }
-        catch (Exception e) when (e is FormatException || e is ArgumentNullException)
+        catch (Exception e) when (e is FormatException or ArgumentException or OverflowException)
         {
             Console.WriteLine("bad argument: " + line);
         }
@@ -110,8 +110,7 @@ public class Runner
                 Player.Make("main").AddComponent<toScence>();
                 break;
             case "game1":
-                Make(new[] { "Canvas/head", "Canvas/change_button!/Change1/Text", "Canvas/change_button!/Change2/Text" }.Concat(Slots("Canvas/p_storage")));
-                Player.Make("Canvas/dialog");
+                Make(new[] { "Canvas/head", "Canvas/change_button!/Change1/Text", "Canvas/change_button!/Change2/Text" }.Concat(Slots("Canvas/p_storage")).Append("Canvas/dialog"));
                 Player.Make("Canvas/Image").AddComponent<Collider>();
                 Player.Make("bg").GetComponent<SpriteRenderer>();
                 Player.Make("Canvas").GetComponent<AudioSource>();
