@@ -51,7 +51,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Ended }
+    public enum TouchPhase { Ended }
 
     public struct Touch
     {
@@ -68,13 +68,13 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => touch.Value;
     }
 
-    public struct Ray { public Vector3 origin; }
+    public struct Ray { }
     public struct RaycastHit { public Collider collider; }
 
     public class Camera
     {
         public static Camera main { get; } = new Camera();
-        public Ray ScreenPointToRay(Vector3 pos) => new Ray { origin = pos };
+        public Ray ScreenPointToRay(Vector3 pos) => new Ray();
     }
 
     // Nothing has a shape or a place: a ray hits the first active object with a Collider.
@@ -122,7 +122,7 @@ namespace UnityEngine.SceneManagement
     // LoadScene takes effect at the end of the frame, when the host builds the scene.
     public static class SceneManager
     {
-        public static readonly List<GameObject> roots = new List<GameObject>();
+        internal static readonly List<GameObject> roots = new List<GameObject>();
         public static string pending;
         static Scene scene;
 
