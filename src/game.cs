@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 
 public class game: MonoBehaviour {
     //全局变量定义区
-    List<int> a = new List<int> () { 1 };//用作检索线索
-    List<int> b = new List<int> () { 1 };//用作已经解锁角色
+    List<int> cues = new List<int> () { 1 };//用作检索线索
+    List<int> roles = new List<int> () { 1 };//用作已经解锁角色
     int button = 0;//选择跳转
     int storage_num = 0;//定义存档的数量
     int cue_num = 0;//定义线索存档数量
@@ -317,7 +317,7 @@ public class game: MonoBehaviour {
         //对话编辑模式——对话预制体复制
         dialog(ID);
         //编辑ID播放下一句
-        if(a.Contains(int.Parse(GetDataByIdAndName(ID, "条件满足"))))
+        if(cues.Contains(int.Parse(GetDataByIdAndName(ID, "条件满足"))))
         { ID = int.Parse(GetDataByIdAndName(ID, "跳转对话A")); }
         else { ID = int.Parse(GetDataByIdAndName(ID, "跳转对话B")); }
         //播放结束判断
@@ -403,7 +403,7 @@ public class game: MonoBehaviour {
             }
             // As in produce, the replayed clues pick 跳转对话A or B of the last saved line. A normal
             // jump resumes at that next row; a choice or an end resumes on the saved line itself.
-            string jump = a.Contains(int.Parse(GetDataByIdAndName(_value, "条件满足"))) ? "跳转对话A" : "跳转对话B";
+            string jump = cues.Contains(int.Parse(GetDataByIdAndName(_value, "条件满足"))) ? "跳转对话A" : "跳转对话B";
             button_i(int.Parse(GetDataByIdAndName(_value, jump)));
             switch (button)
             {
@@ -443,11 +443,11 @@ public class game: MonoBehaviour {
     /// <param name="_cue">Cue.</param>
     void crue(int _cue)
     {
-        // a is seeded with 1, so a 获得线索 of 1 is never stored and acts as no clue.
+        // cues is seeded with 1, so a 获得线索 of 1 is never stored and acts as no clue.
         int getvalue = int.Parse(GetDataByIdAndName(_cue, "获得线索"));
-        if(!a.Contains(getvalue))
+        if(!cues.Contains(getvalue))
         {
-            a.Add(int.Parse(GetDataByIdAndName(_cue, "获得线索")));
+            cues.Add(int.Parse(GetDataByIdAndName(_cue, "获得线索")));
             string str_value = cue_num.ToString();
 
             PlayerPrefs.SetInt("线索数值" + str_value, getvalue);
@@ -461,8 +461,8 @@ public class game: MonoBehaviour {
     void role_crue(int r_cue) {
         // As with clues, an 解锁 value of 1 is never stored.
         int getvalue = int.Parse(GetDataByIdAndName(r_cue, "解锁"));
-        if (!b.Contains(getvalue)) {
-            b.Add(int.Parse(GetDataByIdAndName(r_cue, "解锁")));
+        if (!roles.Contains(getvalue)) {
+            roles.Add(int.Parse(GetDataByIdAndName(r_cue, "解锁")));
             role_sorage(int.Parse(GetDataByIdAndName(r_cue, "解锁")));
         }
     }

@@ -18,13 +18,13 @@ public class sound : MonoBehaviour {
     {
         // 1 always counts as unlocked. Other values come from the 解锁 keys written by
         // game.role_sorage.
-        List<int> a = new List<int>() { 1 };
+        List<int> roles = new List<int>() { 1 };
         for (int i = 0; i < PlayerPrefs.GetInt("解锁", 0); i++)
         {
-            a.Add(PlayerPrefs.GetInt("解锁数值" + i.ToString(), 0));
+            roles.Add(PlayerPrefs.GetInt("解锁数值" + i.ToString(), 0));
         }
 
-        if (a.Contains(t))
+        if (roles.Contains(t))
         {//解锁开
             // This only shows "clock"; nothing here hides it again.
             gameObject.transform.Find("clock").gameObject.SetActive(true);
