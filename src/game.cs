@@ -546,12 +546,12 @@ public class game: MonoBehaviour {
         
              Color c_bg2 = GameObject.Find("bg").transform.GetComponent<SpriteRenderer>().color;
          
-             float num1;
+             float fade_out;
              // The fade takes about 45 steps of 0.02 s, so each half lasts roughly 0.9 s plus
              // frame time. Alpha ends near 0.1, not 0.
-             for (num1 = 1; num1 >= 0.1f; num1 -= 0.02f)
+             for (fade_out = 1; fade_out >= 0.1f; fade_out -= 0.02f)
              {
-                 c_bg2.a = num1;
+                 c_bg2.a = fade_out;
 
                  GameObject.Find("bg").gameObject.GetComponent<SpriteRenderer>().color = c_bg2;
 
@@ -564,10 +564,10 @@ public class game: MonoBehaviour {
         GameObject.Find("bg").transform.GetComponent<SpriteRenderer>().sprite = Resources.Load("Ui/back/" + ground, typeof(Sprite)) as Sprite;
              // The sprite is the background of the row that started the fade, which produce keeps
              // in ground.
-             float num2;
-             for (num2 = 0.1f; num2 <= 1f; num2 += 0.02f)
+             float fade_in;
+             for (fade_in = 0.1f; fade_in <= 1f; fade_in += 0.02f)
              {
-                 c_bg2.a = num2;
+                 c_bg2.a = fade_in;
 
                  GameObject.Find("bg").gameObject.GetComponent<SpriteRenderer>().color = c_bg2;
 
