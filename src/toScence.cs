@@ -100,12 +100,12 @@ public class toScence : MonoBehaviour
             page--;
             PlayerPrefs.SetInt("页数", page);//页数修改
             string page_number = "page" + page.ToString();//更新故事
-            GameObject f = (GameObject)Instantiate(Resources.Load("Frefab/page/" + page_number));
-            GameObject d = GameObject.Find("text");
-            f.transform.SetParent(d.transform, false);
-            f.transform.localScale = new Vector3(1, 1, 1);//保留原有形变
-            f.transform.localPosition = new Vector3(0, 0, 0);
-            f.transform.localRotation = Quaternion.identity;
+            GameObject page_obj = (GameObject)Instantiate(Resources.Load("Frefab/page/" + page_number));
+            GameObject text_area = GameObject.Find("text");
+            page_obj.transform.SetParent(text_area.transform, false);
+            page_obj.transform.localScale = new Vector3(1, 1, 1);//保留原有形变
+            page_obj.transform.localPosition = new Vector3(0, 0, 0);
+            page_obj.transform.localRotation = Quaternion.identity;
         }
         // Reaching page 0 shows the "first" notice and hides it after 2 seconds; a press while
         // already at 0 shows it again without changing the page.
@@ -130,12 +130,12 @@ public class toScence : MonoBehaviour
             page++;
             PlayerPrefs.SetInt("页数", page);//页数修改
             string page_number = "page" + page.ToString();//更新故事
-            GameObject g = (GameObject)Instantiate(Resources.Load("Frefab/page/" + page_number));
-            GameObject d = GameObject.Find("text");
-            g.transform.SetParent(d.transform, false);
-            g.transform.localScale = new Vector3(1, 1, 1);//保留原有形变
-            g.transform.localPosition = new Vector3(0, 0, 0);
-            g.transform.localRotation = Quaternion.identity;
+            GameObject page_obj = (GameObject)Instantiate(Resources.Load("Frefab/page/" + page_number));
+            GameObject text_area = GameObject.Find("text");
+            page_obj.transform.SetParent(text_area.transform, false);
+            page_obj.transform.localScale = new Vector3(1, 1, 1);//保留原有形变
+            page_obj.transform.localPosition = new Vector3(0, 0, 0);
+            page_obj.transform.localRotation = Quaternion.identity;
         }
         // At page 130 the "last" notice is shown for 2 seconds, the same way as "first".
         if (page == 130)
